@@ -57,6 +57,39 @@ namespace NineSquarePokerTester.Tests
             Assert.Equal(expected, await new StrategyController(2).ShouldPlaceBet(state, 5000));
         }
 
+        // The deck holds only the cards named and the dealer draws two of them, so every deal leads
+        // to checking. Before the flop, once the board is complete the dealer's two spades always
+        // make a flush that beats the seat, neither action pays and the tie goes to checking. On the
+        // river no card left lets the dealer qualify, and the seat's heart flush is pushed on a check
+        // as on a bet, its blind of 2.5 paying more on the smaller wager.
+        [Theory]
+        [InlineData(GameRounds.preFlop, "2S 3H", "", "", "4S 5S 6S 7S 8S 9S TS JS QS KS AS")]
+        [InlineData(GameRounds.River, "AH KH 2C", "9H 7H 4H", "2S 3D 5C", "6S 8S TD JD QC")]
+        public async Task ShouldPlaceBetRanksACompletedBoardAndPushesACheckAgainstAnUnqualifiedDealer(GameRounds round, string seat, string top, string middle, string deck)
+        {
+            static Card[] Cards(string cards) => cards.Split(' ', System.StringSplitOptions.RemoveEmptyEntries)
+                .Select(card => new Card("23456789TJQKA".IndexOf(card[0]) + 2, card[1])).ToArray();
+            var table = new Table();
+            foreach (var (row, cards) in new[] { (0, Cards(top)), (1, Cards(middle)) })
+            {
+                for (int column = 0; column < cards.Length; column++)
+                {
+                    table.communityCards[row, column] = cards[column];
+                }
+            }
+            var state = new EngineStateData
+            {
+                CurrentRound = round,
+                Deck = new Deck(Cards(deck)),
+                Table = table,
+                PlayerHands = new[] { new omahaPlayer { Cards = Cards(seat) }, null, null, null },
+                CardsInSeat = 2,
+                GameConfiguration = new NineSquarePokerGameConfiguration()
+            };
+
+            Assert.False(await new StrategyController(2).ShouldPlaceBet(state, 2000));
+        }
+
         [Fact]
         public void ActionStatsFollowsWelfordsWorkedExamples()
         {

@@ -136,8 +136,8 @@ namespace Rensario.ExternalGamesEngines.Games.OBVOTRA.NineSquarePoker.GameEngine
         /// <summary>
         /// Deals the dealer, settles every seat and the side bets, and returns the main game's return.
         /// With buy-in b, play bet p and blind multiplier m: a win returns 2p + 2b + m*b; a tie p + b,
-        /// plus m*b when the seat's cards beat the dealer's. An unqualified dealer ties a seat with a
-        /// play bet and beats one without.
+        /// plus m*b when the seat's cards beat the dealer's. An unqualified dealer ties every seat,
+        /// with a play bet or without.
         /// </summary>
         private decimal Settle(EngineStateData state)
         {
@@ -158,7 +158,7 @@ namespace Rensario.ExternalGamesEngines.Games.OBVOTRA.NineSquarePoker.GameEngine
                 if (player == null || buyIn <= 0) continue;
 
                 int onCards = _handComparer.CompareOmahaPlayerHands(player, state.Dealer, state.Table);
-                int result = state.IsDealerQualified ? onCards : bet > 0 ? (int)HandResolution.tie : (int)HandResolution.lose;
+                int result = state.IsDealerQualified ? onCards : (int)HandResolution.tie;
                 decimal multiplier = _gameConfiguration.GetBlindMultiplier(player.HandNum, state.IsDealerQualified);
                 state.SeatsWinState[seat] = result;
                 state.BlindMultipliers[seat] = multiplier;

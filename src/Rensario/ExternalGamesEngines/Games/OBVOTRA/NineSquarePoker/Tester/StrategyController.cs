@@ -183,6 +183,7 @@ namespace Rensario.ExternalGamesEngines.Games.OBVOTRA.NineSquarePoker.Tester
                     extraBetAmount = isBetAction ? 1 : 0;
                     break;
                 case GameRounds.preFlop:
+                    CompleteRoundFromFlop(simState);
                     extraBetAmount = isBetAction ? 1 : 0;
                     break;
                 default:
@@ -393,8 +394,8 @@ namespace Rensario.ExternalGamesEngines.Games.OBVOTRA.NineSquarePoker.Tester
         {
             if (!CheckIfDealerQualifies(engineState) && !ignoreQualification)
             {
-                // An unqualified dealer pushes every seat that has both a buy-in and a bet; other
-                // seats are marked -1.
+                // An unqualified dealer pushes every seat that has a buy-in, bet or not; other seats
+                // are marked -1.
                 return GenerateDealerNotQualifiedArr(engineState);
             }
 
@@ -418,7 +419,7 @@ namespace Rensario.ExternalGamesEngines.Games.OBVOTRA.NineSquarePoker.Tester
             int[] retArr = new int[MAXIMUM_PLAYER_SEATS];
             for (int i = 0; i < engineState.PlayerHands.Length; i++)
             {
-                retArr[i] = engineState.BuyInPerSeat[i] != 0 && engineState.BetPerHand[i] != 0 ? (int)HandResolution.tie : -1;
+                retArr[i] = engineState.BuyInPerSeat[i] != 0 ? (int)HandResolution.tie : -1;
             }
             return retArr;
         }
