@@ -176,12 +176,12 @@ internal class MainGameSimulator : ISimulator
 {
     private decimal totalBet = 0;
     private StrategyController strategyController;
-    private readonly int desicionCount;
+    private readonly int decisionCount;
     private readonly int threadsToRunPerDecision;
     
-    public MainGameSimulator(int desicionCount, int threadsToRunPerDecision)
+    public MainGameSimulator(int decisionCount, int threadsToRunPerDecision)
     {
-        this.desicionCount = desicionCount;
+        this.decisionCount = decisionCount;
         this.threadsToRunPerDecision = threadsToRunPerDecision; 
     }
 
@@ -205,7 +205,7 @@ internal class MainGameSimulator : ISimulator
             return;
         }
         
-        var isPlay = await strategyController.ShouldPlaceBet(engineStateData, desicionCount);
+        var isPlay = await strategyController.ShouldPlaceBet(engineStateData, decisionCount);
         if (isPlay)
         {
             clientExtraData.IsBetAction = true;

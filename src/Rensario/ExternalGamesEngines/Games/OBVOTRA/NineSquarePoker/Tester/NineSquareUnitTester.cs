@@ -28,7 +28,7 @@ namespace Rensario.ExternalGamesEngines.Games.OBVOTRA.NineSquarePoker.Tester
             Card[,] communityCards =
             {
                 {new Card(7, 'H'), new Card(10,'H'), new Card(4,'C') },
-                {new Card(9,'S'), new Card(04, 'D'), new Card(11,'C') },
+                {new Card(9,'S'), new Card(4, 'D'), new Card(11,'C') },
                 {null, null, null }
             };
             List<Card> playerCards = new List<Card>

@@ -9,7 +9,7 @@ namespace Rensario.ExternalGamesEngines.Games.OBVOTRA.NineSquarePoker.Tester
         /// value is the chance of winning, from 0 to 1.
         /// </summary>
         readonly Dictionary<int, Dictionary<int, double>> winningProbabilities;
-        Dictionary<int, HandRank> allCobinationsDict;
+        Dictionary<int, HandRank> allCombinationsDict;
         public double GetWinningProbability(int cardsInHand, int handRank)
         {
             // Both levels are checked, so an unknown card count or rank returns 0 instead of
