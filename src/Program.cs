@@ -27,10 +27,10 @@ public static class Program
 
             var tester = new RTPTester(
                 handsToSimulate: handsToSimulate,
-                roundsToSimulate: DECISIONS_PER_BET,
+                decisionCount: DECISIONS_PER_BET,
                 threadsToRun: ROUND_THREADS,
                 resetState: resetState,
-                slotMachineSeatsCnt: cardsInSeat,
+                cardsInSeat: cardsInSeat,
                 threadsToRunPerDecision: DECISION_THREADS
             );
             await tester.Run();

@@ -37,7 +37,7 @@ public static class BenchmarkRunner
     public static async Task RunAllBenchmarks()
     {
         // These figures are fixed in the text and have to be kept in step with the handsToSimulate
-        // and roundsToSimulate values passed below.
+        // and decisionCount values passed below.
         Console.WriteLine($"Starting benchmark with {100} rounds and {5000} decisions per test.");
         Console.WriteLine("====================================================================");
 
@@ -65,10 +65,10 @@ public static class BenchmarkRunner
 
             var tester = new RTPTester(
                 handsToSimulate: 100,
-                roundsToSimulate: 5000,
+                decisionCount: 5000,
                 threadsToRun: roundThreads,
                 resetState: false,
-                slotMachineSeatsCnt: 6,
+                cardsInSeat: 6,
                 threadsToRunPerDecision: decisionThreads
             );
 
@@ -218,10 +218,10 @@ internal class MainGameSimulator : ISimulator
     
     private void FirstRoundClientExtraData(ClientExtraData clientExtraData)
     {
-        var anteB = GameConfiguration.AnteBets;
-        clientExtraData.PlacedAnteBets = anteB;
+        var anteBets = GameConfiguration.AnteBets;
+        clientExtraData.PlacedAnteBets = anteBets;
         // The running total only adds to itself and is never reset on this instance.
-        totalBet += anteB.Sum();
+        totalBet += anteBets.Sum();
     }
 
     public void ParseResults(RoundData roundData) { }

@@ -24,7 +24,7 @@ namespace NineSquarePokerTester.Tests
         private static SimulationState ReadState() => JsonSerializer.Deserialize<SimulationState>(File.ReadAllText(STATE_FILE_PATH));
 
         private static Task Run(int hands, bool resetState, int cardsInSeat = 4) =>
-            new RTPTester(handsToSimulate: hands, roundsToSimulate: 1000, threadsToRun: 2, resetState: resetState, slotMachineSeatsCnt: cardsInSeat, threadsToRunPerDecision: 1).Run();
+            new RTPTester(handsToSimulate: hands, decisionCount: 1000, threadsToRun: 2, resetState: resetState, cardsInSeat: cardsInSeat, threadsToRunPerDecision: 1).Run();
 
         [Fact]
         public async Task ResetRunSavesItsRoundsBetsAndSideBetStakes()

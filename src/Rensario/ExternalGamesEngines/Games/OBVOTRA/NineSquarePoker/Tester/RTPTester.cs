@@ -20,33 +20,33 @@ namespace Rensario.ExternalGamesEngines.Games.OBVOTRA.NineSquarePoker.Tester
         private const string STATE_FILE_PATH = "simulation_state.txt";
 
         private readonly int _handsToSimulate;
-        private readonly int _roundsToSimulate;
+        private readonly int _decisionCount;
         private readonly int _threadsToRun;
         private readonly bool _resetState;
-        private readonly int _slotMachineSeatsCnt;
+        private readonly int _cardsInSeat;
         private readonly int _threadsToRunPerDecision;
 
         /// <summary>
-        /// handsToSimulate is the rounds to reach in all; roundsToSimulate is the decision budget of
-        /// each bet-or-check decision; slotMachineSeatsCnt is the cards in seat.
+        /// handsToSimulate is the rounds to reach in all; decisionCount is the sample budget of each
+        /// bet-or-check decision.
         /// </summary>
-        public RTPTester(int handsToSimulate, int roundsToSimulate, int threadsToRun, bool resetState, int slotMachineSeatsCnt, int threadsToRunPerDecision)
+        public RTPTester(int handsToSimulate, int decisionCount, int threadsToRun, bool resetState, int cardsInSeat, int threadsToRunPerDecision)
         {
             _handsToSimulate = handsToSimulate;
-            _roundsToSimulate = roundsToSimulate;
+            _decisionCount = decisionCount;
             _threadsToRun = threadsToRun;
             _resetState = resetState;
-            _slotMachineSeatsCnt = slotMachineSeatsCnt;
+            _cardsInSeat = cardsInSeat;
             _threadsToRunPerDecision = threadsToRunPerDecision;
         }
 
         public async Task Run()
         {
-            GameConfiguration.SetCardsInSeat(_slotMachineSeatsCnt);
+            GameConfiguration.SetCardsInSeat(_cardsInSeat);
             var state = _resetState || !File.Exists(STATE_FILE_PATH)
                 ? new SimulationState()
                 : JsonSerializer.Deserialize<SimulationState>(File.ReadAllText(STATE_FILE_PATH));
-            state.CardsInSeat = _slotMachineSeatsCnt;
+            state.CardsInSeat = _cardsInSeat;
 
             var engine = new NineSquarePokerEngine(GameConfiguration.GetExtraBetSettings());
             int roundsLeft = Math.Max(0, _handsToSimulate - state.CurrentRound);
@@ -92,7 +92,7 @@ namespace Rensario.ExternalGamesEngines.Games.OBVOTRA.NineSquarePoker.Tester
         /// </summary>
         private async Task<(SimulationResult result, SideBetsSimulator sideBets)> PlayRounds(NineSquarePokerEngine engine, int rounds)
         {
-            var mainGame = new MainGameSimulator(_roundsToSimulate, _threadsToRunPerDecision);
+            var mainGame = new MainGameSimulator(_decisionCount, _threadsToRunPerDecision);
             var sideBets = new SideBetsSimulator(true);
             var simulators = new List<ISimulator> { mainGame, sideBets };
             simulators.ForEach(simulator => simulator.Init());

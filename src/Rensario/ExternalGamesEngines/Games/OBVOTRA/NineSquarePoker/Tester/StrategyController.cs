@@ -340,7 +340,7 @@ namespace Rensario.ExternalGamesEngines.Games.OBVOTRA.NineSquarePoker.Tester
             decimal totalReturn = 0;
             // A comparison that ignores dealer qualification, so a seat forced to a tie by an
             // unqualified dealer can still collect its blind payout when it would have won.
-            int[] returnlessCompareSeatsVsDealer = CompareSeatsVsDealer(engineState, true);
+            int[] seatsWinStateIgnoringQualification = CompareSeatsVsDealer(engineState, true);
 
             if (engineState.BlindMultipliers == null)
             {
@@ -375,7 +375,7 @@ namespace Rensario.ExternalGamesEngines.Games.OBVOTRA.NineSquarePoker.Tester
                         totalReturn += engineState.BetPerHand[i] + engineState.BuyInPerSeat[i];
                         // Only a seat that would have beaten the dealer on the cards gets the
                         // blind payout on a push.
-                        if (returnlessCompareSeatsVsDealer[i] == (int)HandResolution.win)
+                        if (seatsWinStateIgnoringQualification[i] == (int)HandResolution.win)
                         {
                             //If the player actually won but returned negative, the blind bets are returned
                             totalReturn += engineState.BlindMultipliers[i] * engineState.BuyInPerSeat[i];
