@@ -205,15 +205,7 @@ internal class MainGameSimulator : ISimulator
             return;
         }
         
-        var isPlay = await strategyController.ShouldPlaceBet(engineStateData, decisionCount);
-        if (isPlay)
-        {
-            clientExtraData.IsBetAction = true;
-        }
-        else
-        {
-            clientExtraData.IsBetAction = false;
-        }
+        clientExtraData.IsBetAction = await strategyController.ShouldPlaceBet(engineStateData, decisionCount);
     }
     
     private void FirstRoundClientExtraData(ClientExtraData clientExtraData)

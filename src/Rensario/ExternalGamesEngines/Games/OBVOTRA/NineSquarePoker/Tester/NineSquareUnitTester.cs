@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Rensario.ExternalGamesEngines.Games.OBVOTRA.NineSquarePoker.Tester;
 using Rensario.ExternalGamesEngines.Games.OBVOTRA.NineSquarePoker.GameEngine.BaseClasses;
 
 

@@ -163,9 +163,7 @@ namespace Rensario.ExternalGamesEngines.Games.OBVOTRA.NineSquarePoker.Tester
             var simState = new EngineStateData();
             simState.ResetFrom(baseState);
             simState.Dealer = new omahaPlayer();
-            decimal extraBetAmount;
-
-            extraBetAmount = 0;
+            decimal extraBetAmount = 0;
             switch (simState.CurrentRound)
             {
                 case GameRounds.Flop:
